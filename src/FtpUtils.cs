@@ -275,6 +275,7 @@ namespace YCAssistant
                 request.Credentials = new NetworkCredential(_userName, _passWord);
                 FtpWebResponse response = (FtpWebResponse)request.GetResponse();
                 string status = response.StatusDescription;
+                response.Close();
             }
             catch (Exception ex)
             {

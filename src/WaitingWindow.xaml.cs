@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.ExceptionServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
@@ -13,6 +14,7 @@ namespace YCAssistant
     public partial class WaitingWindow : MetroWindow
     {
         private Action _Callback;
+        private ExceptionDispatchInfo _Error;
         /// <summary>
         /// The callback runs on a thread-pool thread once the window loads; the window closes
         /// itself when it returns.
@@ -29,6 +31,14 @@ namespace YCAssistant
         }
         private void OnComplate(IAsyncResult ar)
         {
+            try
+            {
+                _Callback.EndInvoke(ar);
+            }
+            catch (Exception ex)
+            {
+                _Error = ExceptionDispatchInfo.Capture(ex);
+            }
             this.Dispatcher.Invoke(new Action(() =>
             {
                 this.Close();
@@ -36,7 +46,8 @@ namespace YCAssistant
         }
         /// <summary>
         /// ShowDialog blocks the caller until the callback finishes, so results set inside it are
-        /// readable right after Show returns. The message argument is not displayed.
+        /// readable right after Show returns; an exception from the callback is thrown again here.
+        /// The message argument is not displayed.
         /// </summary>
         public static void Show(FrameworkElement owner, Action callback, string mes = "有一种幸福，叫做等待...")
         {
@@ -44,6 +55,10 @@ namespace YCAssistant
             Window parent = Window.GetWindow(owner);
             wait.Owner = parent;
             wait.ShowDialog();
+            if (wait._Error != null)
+            {
+                wait._Error.Throw();
+            }
         }
     }
 }
