@@ -18,11 +18,9 @@ namespace YCAssistant
         /// </summary>
         List<ResourceDictionary> dictionaryList = new List<ResourceDictionary>();
         private string language;
-        private ComboBox cblanuge;
         public EntranceWindow()
         {
             InitializeComponent();
-             cblanuge = (ComboBox)FindName("cblanuage");
             InitLanuageDirectory();
         }
         /// <summary>
@@ -36,16 +34,16 @@ namespace YCAssistant
             switch (this.language)
             {
                 case "zh":
-                    cblanuge.SelectedIndex = 0;
+                    cblanuage.SelectedIndex = 0;
                     break;
                 case "en":
-                    cblanuge.SelectedIndex = 1;
+                    cblanuage.SelectedIndex = 1;
                     break;
                 case "jp":
-                    cblanuge.SelectedIndex = 2;
+                    cblanuage.SelectedIndex = 2;
                     break;
                 default:
-                    cblanuge.SelectedIndex = 0;
+                    cblanuage.SelectedIndex = 0;
                     break;
 
             }
@@ -74,9 +72,9 @@ namespace YCAssistant
                 Properties.Settings.Default.Save();
             } //初始化窗体 
             this.Title = GetStr("WinTitle");
-            (FindName("tb_pls_connect") as TextBlock).Text = GetStr("pls_connect");
-            (FindName("tb_media_can_be") as TextBlock).Text = GetStr("media_can_be");
-            (FindName("bt") as Button).Content = GetStr("connect");
+            tb_pls_connect.Text = GetStr("pls_connect");
+            tb_media_can_be.Text = GetStr("media_can_be");
+            bt.Content = GetStr("connect");
             
         }
 
