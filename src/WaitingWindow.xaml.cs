@@ -9,7 +9,7 @@ using MahApps.Metro.Controls;
 namespace YCAssistant
 {
     /// <summary>
-    /// WaitingBox.xaml 的交互逻辑
+    /// WaitingWindow.xaml 的交互逻辑
     /// </summary>
     public partial class WaitingWindow : MetroWindow
     {
@@ -23,9 +23,9 @@ namespace YCAssistant
         {
             InitializeComponent();
             _Callback = callback;
-            this.Loaded += new RoutedEventHandler(WaitingBox_Loaded);
+            this.Loaded += new RoutedEventHandler(WaitingWindow_Loaded);
         }
-        void WaitingBox_Loaded(object sender, RoutedEventArgs e)
+        void WaitingWindow_Loaded(object sender, RoutedEventArgs e)
         {
             _Callback.BeginInvoke(new AsyncCallback(OnComplate), null);
         }
