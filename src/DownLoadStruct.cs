@@ -119,8 +119,7 @@ namespace YCAssistant
             {
                 // Existing local length becomes the resume offset, e.g. 4096 bytes already on disk
                 // means the transfer restarts at byte 4096.
-                long leng = FtpUtils.ReaderFile(localPath);
-                success = FtpUtils.FtpBrokenDownload(this, localPath, leng, UpdateProgress);
+                success = FtpUtils.FtpBrokenDownload(this, localPath, FtpUtils.ReaderFile(localPath), UpdateProgress);
             }
             if (_callback != null)
             {

@@ -26,7 +26,7 @@ namespace YCAssistant
                 FtpWebRequest request = (FtpWebRequest)WebRequest.Create("ftp://" + _ftp);
                 request.Credentials = new NetworkCredential(_userName, _passWord);
                 request.Method = "NLST";
-                ((FtpWebResponse)request.GetResponse()).Close();
+                request.GetResponse().Close();
             }
             catch
             {
@@ -161,7 +161,6 @@ namespace YCAssistant
         /// </summary>
         public static bool FtpBrokenDownload(DownLoadStruct f, string localFileName, long size, Action<long, long> updateProgress = null)
         {
-            FtpWebRequest sizeRequest;
             Stream ftpStream = null;
             FtpWebResponse response = null;
             FileStream outputStream = null;
@@ -169,7 +168,7 @@ namespace YCAssistant
             {
                 outputStream = new FileStream(localFileName, FileMode.Append);
                 Uri uri = new Uri(f.FileStruct.Path);
-                sizeRequest = (FtpWebRequest)WebRequest.Create(uri);
+                FtpWebRequest sizeRequest = (FtpWebRequest)WebRequest.Create(uri);
                 sizeRequest.UseBinary = true;
                 sizeRequest.ContentOffset = size;
                 FtpWebRequest downRequest = (FtpWebRequest)WebRequest.Create(uri);
@@ -273,9 +272,7 @@ namespace YCAssistant
                 request.Method = "DELE";
                 request.UseBinary = true;
                 request.Credentials = new NetworkCredential(_userName, _passWord);
-                FtpWebResponse response = (FtpWebResponse)request.GetResponse();
-                string status = response.StatusDescription;
-                response.Close();
+                request.GetResponse().Close();
             }
             catch (Exception ex)
             {
